@@ -175,7 +175,7 @@ namespace StashByte
             int currentCount = applicationsLV.Items.Count;
             if (currentCount + data.Length > listViewLimit)
             {
-                ShowMyMessageBox("Currently only allowed to store up to 20 items.");
+                ShowMyMessageBox("Currently only allowed to store up to 30 items.");
                 return true;
             }
 
