@@ -301,9 +301,10 @@ namespace StashByte
                 {
                     Process.Start(new ProcessStartInfo(item.FilePath) { UseShellExecute = true });
                 }
-                catch (PlatformNotSupportedException)
+                catch (System.ComponentModel.Win32Exception)
                 {
-                    // On this exception the file's parent folder is opened instead.
+                    // When the shell cannot start the file (e.g. no program is associated with its
+                    // type), the file's parent folder is opened instead.
                     DirectoryInfo parentFolderPath = Directory.GetParent(item.FilePath);
                     Process.Start("explorer.exe", parentFolderPath.ToString());
                 }
@@ -364,6 +365,7 @@ namespace StashByte
             LoadListViewData();
             // With the list empty the expanded size is no longer useful, so the window goes back
             // to normal size.
+            isListExpanded = false;
             SetWindowNormalSize();
         }
 
@@ -488,10 +490,14 @@ namespace StashByte
             }
             else
             {
-                return Imaging.CreateBitmapSourceFromHIcon(
-                      System.Drawing.Icon.ExtractAssociatedIcon(file.FilePath).Handle,
-                      System.Windows.Int32Rect.Empty,
-                      BitmapSizeOptions.FromWidthAndHeight(70, 70));
+                // The bitmap copies the icon's pixels, so the icon and its handle are released here.
+                using (System.Drawing.Icon icon = System.Drawing.Icon.ExtractAssociatedIcon(file.FilePath))
+                {
+                    return Imaging.CreateBitmapSourceFromHIcon(
+                          icon.Handle,
+                          System.Windows.Int32Rect.Empty,
+                          BitmapSizeOptions.FromWidthAndHeight(70, 70));
+                }
             }
         }
 

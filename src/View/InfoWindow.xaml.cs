@@ -60,9 +60,9 @@ namespace StashByte.View
                 if (!String.IsNullOrEmpty(recentVersion) && !String.IsNullOrEmpty(currentVersion))
                 {
                     bool updateAvailable = false;
-                    // Any difference in the strings counts as an update, so a newer local build or
-                    // extra whitespace in the fetched text also reports one.
-                    if (!currentVersion.Equals(recentVersion))
+                    // Only a fetched version newer than the installed one counts as an update;
+                    // whitespace around the fetched text is ignored.
+                    if (Version.Parse(recentVersion) > Version.Parse(currentVersion))
                     {
                         updateAvailable = true;
                     }
