@@ -193,12 +193,12 @@ namespace StashByte
 
             if (applicationsLV.SelectedItems.Count > 0)
             {
-                FileData filePath = applicationsLV.SelectedItems[0] as FileData;
+                FileData item = applicationsLV.SelectedItems[0] as FileData;
 
-                SetFileNameAndShowOptions(filePath);
+                SetFileNameAndShowOptions(item);
 
                 DataObject data = new DataObject();
-                data.SetData(DataFormats.FileDrop, new string[] { filePath.FilePath });
+                data.SetData(DataFormats.FileDrop, new string[] { item.FilePath });
                 // DoDragDrop blocks until the drop ends; only then is drag mode turned off and the
                 // button icon restored.
                 DragDrop.DoDragDrop(applicationsLV, data, DragDropEffects.Copy);
@@ -218,9 +218,9 @@ namespace StashByte
             if (isDraggingFromList)
                 return;
 
-            FileData filePath = applicationsLV.SelectedItem as FileData;
+            FileData item = applicationsLV.SelectedItem as FileData;
 
-            SetFileNameAndShowOptions(filePath);
+            SetFileNameAndShowOptions(item);
         }
 
         private void SetFileNameAndShowOptions(FileData item)
