@@ -425,7 +425,7 @@ namespace StashByte
                 applicationsLV.Items.Add(fileData);
             }
 
-            VisiableStateOfObjects();
+            VisibleStateOfObjects();
         }
 
         /// <summary>
@@ -505,7 +505,7 @@ namespace StashByte
         /// With no items, the drop hint is shown and the list and list buttons are hidden;
         /// otherwise the reverse. Opacity 0 keeps the list able to take drops while invisible.
         /// </summary>
-        private void VisiableStateOfObjects()
+        private void VisibleStateOfObjects()
         {
             Visibility hideVisibility = this.Visibility;
 
